@@ -1,0 +1,7 @@
+namespace Valdavio.Helpers
+{
+    public interface IEnvironment
+    {
+        void SetStatusBarColor(System.Drawing.Color color, bool darkStatusBarTint);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Valdavio.Helpers
+{
+    public interface IOpenPDFHelper
+    {
+        Task ViewPdf(string filePath);
+    }
+}

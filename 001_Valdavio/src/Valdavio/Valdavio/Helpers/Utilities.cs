@@ -1,0 +1,31 @@
+using Xamarin.Forms;
+
+namespace Valdavio.Helpers
+{
+    public static class ViewHelpers
+    {
+        public static Xamarin.Forms.Rectangle GetAbsoluteBounds(this View element)
+        {
+            Element ret = element;
+            var b = (new Rectangle(element.X + element.Margin.Top, element.Y + element.Margin.Left, element.Width, element.Height));
+            while (ret.Parent != null)
+            {
+                ret = ret.Parent;
+                if (ret is View)
+                {
+                    var p = (View)ret;
+                    var pBounds = new Rectangle(p.X + p.Margin.Top, p.Y + p.Margin.Left, p.Width, p.Height);
+                    b.X = b.X + pBounds.X;
+                    b.Y = b.Y + pBounds.Y;
+                }
+            }
+            return b;
+
+        }
+
+        public static System.Drawing.Rectangle ToSystemRectangle(this Xamarin.Forms.Rectangle rect)
+        {
+            return new System.Drawing.Rectangle((int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height);
+        }
+    }
+}
