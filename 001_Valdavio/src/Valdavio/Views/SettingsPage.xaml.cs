@@ -25,8 +25,14 @@ namespace Valdavio.Views
         public SettingsPage()
         {
             InitializeComponent();
+            BindingContext = new SettingsViewModel();
 
-            switch (Settings.Theme)
+            var template = new ControlTemplate(LoadRadioButtonTemplate);
+            RadioButtonSystem.ControlTemplate = template;
+            RadioButtonLight.ControlTemplate = template;
+            RadioButtonDark.ControlTemplate = template;
+
+            switch ((AppTheme)Settings.Theme)
             {
                 case AppTheme.Unspecified:
                     RadioButtonSystem.IsChecked = true;
@@ -155,13 +161,13 @@ namespace Valdavio.Views
             switch (value)
             {
                 case "System":
-                    Settings.Theme = AppTheme.Unspecified;
+                    Settings.Theme = (int)AppTheme.Unspecified;
                     break;
                 case "Light":
-                    Settings.Theme = AppTheme.Light;
+                    Settings.Theme = (int)AppTheme.Light;
                     break;
                 case "Dark":
-                    Settings.Theme = AppTheme.Dark;
+                    Settings.Theme = (int)AppTheme.Dark;
                     break;
             }
 

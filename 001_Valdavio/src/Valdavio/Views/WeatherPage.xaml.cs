@@ -12,7 +12,7 @@ namespace Valdavio.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class WeatherPage : ContentPage
 	{
-		bool wasMetric = false;
+		bool wasMetric = Settings.UseMetric;
 
 		public WeatherPage()
 		{

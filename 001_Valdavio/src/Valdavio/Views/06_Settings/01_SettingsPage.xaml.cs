@@ -10,15 +10,8 @@ using Valdavio.ViewModels;
 
 namespace Valdavio.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingsPage : ContentPage
     {
-        public SettingsPage()
-        {
-            InitializeComponent();
-            BindingContext = new SettingsViewModel();
-        }
-
         private object FindResource(string key)
         {
             if (Resources != null && Resources.TryGetValue(key, out var value))

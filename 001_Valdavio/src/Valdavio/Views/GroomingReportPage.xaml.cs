@@ -1,0 +1,27 @@
+using Valdavio.ViewModels;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Valdavio.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class GroomingReportPage : ContentPage
+    {
+        public GroomingReportPage()
+        {
+            InitializeComponent();
+            BindingContext = DependencyService.Get<GroomingViewModel>();
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            var vm = (GroomingViewModel)BindingContext;
+            if (vm.Trails.Count > 0 || vm.IsBusy)
+                return;
+
+            await vm.RefreshCommand.ExecuteAsync(false);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Xamarin.Essentials' MainThread: the action runs at once on the calling thread.
+using System;
+
+namespace Xamarin.Essentials
+{
+    public static class MainThread
+    {
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            action?.Invoke();
+        }
+    }
+}
