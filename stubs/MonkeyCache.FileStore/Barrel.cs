@@ -42,8 +42,6 @@ namespace MonkeyCache.FileStore
 
         public void Add<T>(string key, T data, TimeSpan expireIn)
         {
-            CheckKey(key);
-
             var entry = new JObject
             {
                 ["key"] = key,
@@ -71,8 +69,6 @@ namespace MonkeyCache.FileStore
             return data.ToObject<T>();
         }
 
-        public bool Exists(string key) => Load(key) != null;
-
         // True when there is no entry or its time has passed.
         public bool IsExpired(string key)
         {
@@ -84,31 +80,8 @@ namespace MonkeyCache.FileStore
             return expires.ToUniversalTime() < DateTime.UtcNow;
         }
 
-        public void Empty(params string[] keys)
-        {
-            lock (locker)
-            {
-                foreach (var key in keys)
-                {
-                    CheckKey(key);
-                    File.Delete(PathOf(key));
-                }
-            }
-        }
-
-        public void EmptyAll()
-        {
-            lock (locker)
-            {
-                foreach (var file in Directory.GetFiles(Folder, "*.json"))
-                    File.Delete(file);
-            }
-        }
-
         JObject Load(string key)
         {
-            CheckKey(key);
-
             lock (locker)
             {
                 var path = PathOf(key);
@@ -136,12 +109,6 @@ namespace MonkeyCache.FileStore
         {
             var hash = SHA256.HashData(Encoding.UTF8.GetBytes(key));
             return Path.Combine(Folder, Convert.ToHexString(hash).ToLowerInvariant() + ".json");
-        }
-
-        static void CheckKey(string key)
-        {
-            if (string.IsNullOrWhiteSpace(key))
-                throw new ArgumentException("Key can not be null or empty.", nameof(key));
         }
     }
 }

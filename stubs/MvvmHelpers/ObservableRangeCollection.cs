@@ -10,22 +10,11 @@ namespace MvvmHelpers
 {
     public class ObservableRangeCollection<T> : ObservableCollection<T>
     {
-        public ObservableRangeCollection()
-        {
-        }
-
-        public ObservableRangeCollection(IEnumerable<T> collection)
-            : base(collection)
-        {
-        }
-
-        // Adds the items; mode Add raises one Add notification for them all, mode Reset one Reset.
+        // Adds the items with one Add notification for them all.
         public void AddRange(IEnumerable<T> collection, NotifyCollectionChangedAction mode = NotifyCollectionChangedAction.Add)
         {
             if (collection == null)
                 throw new ArgumentNullException(nameof(collection));
-            if (mode != NotifyCollectionChangedAction.Add && mode != NotifyCollectionChangedAction.Reset)
-                throw new ArgumentException("Mode must be either Add or Reset for AddRange.", nameof(mode));
 
             CheckReentrancy();
 
@@ -36,12 +25,6 @@ namespace MvvmHelpers
 
             if (added.Count == 0)
                 return;
-
-            if (mode == NotifyCollectionChangedAction.Reset)
-            {
-                RaiseReset();
-                return;
-            }
 
             OnPropertyChanged(new PropertyChangedEventArgs(nameof(Count)));
             OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));

@@ -35,11 +35,6 @@ namespace Plugin.InAppBilling
         PaymentInvalid,
         PaymentNotAllowed,
         UserCancelled,
-        ItemUnavailable,
-        ProductRequestFailed,
-        RestoreFailed,
-        AlreadyOwned,
-        NotOwned,
         GeneralError
     }
 
@@ -65,8 +60,6 @@ namespace Plugin.InAppBilling
     public class InAppBillingProduct
     {
         public string ProductId { get; set; }
-
-        public string Name { get; set; }
 
         public string LocalizedPrice { get; set; }
     }

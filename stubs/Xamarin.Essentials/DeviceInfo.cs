@@ -16,15 +16,13 @@ namespace Xamarin.Essentials
 
         public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
 
-        public static DevicePlatform Unknown { get; } = new DevicePlatform("Unknown");
-
         public bool Equals(DevicePlatform other) => string.Equals(name, other.name, StringComparison.Ordinal);
 
         public override bool Equals(object obj) => obj is DevicePlatform other && Equals(other);
 
         public override int GetHashCode() => name == null ? 0 : name.GetHashCode();
 
-        public override string ToString() => name ?? "Unknown";
+        public override string ToString() => name;
 
         public static bool operator ==(DevicePlatform left, DevicePlatform right) => left.Equals(right);
 

@@ -17,18 +17,6 @@ namespace Xamarin.Essentials
 
     public class OpenFileRequest
     {
-        public OpenFileRequest()
-        {
-        }
-
-        public OpenFileRequest(string title, ReadOnlyFile file)
-        {
-            Title = title;
-            File = file;
-        }
-
-        public string Title { get; set; }
-
         public ReadOnlyFile File { get; set; }
 
         public Rectangle PresentationSourceBounds { get; set; } = Rectangle.Empty;

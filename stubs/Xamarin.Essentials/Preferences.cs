@@ -19,8 +19,6 @@ namespace Xamarin.Essentials
 
         public static bool Get(string key, bool defaultValue) => Read(key, defaultValue);
 
-        public static double Get(string key, double defaultValue) => Read(key, defaultValue);
-
         public static DateTime Get(string key, DateTime defaultValue)
         {
             // Dates are kept as round-trip ("o") strings so that their Kind survives.
@@ -41,17 +39,7 @@ namespace Xamarin.Essentials
 
         public static void Set(string key, bool value) => Write(key, new JValue(value));
 
-        public static void Set(string key, double value) => Write(key, new JValue(value));
-
         public static void Set(string key, DateTime value) => Write(key, new JValue(value.ToString("o", CultureInfo.InvariantCulture)));
-
-        public static void Clear()
-        {
-            lock (locker)
-            {
-                Save(new JObject());
-            }
-        }
 
         static T Read<T>(string key, T defaultValue)
         {

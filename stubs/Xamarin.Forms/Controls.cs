@@ -78,22 +78,9 @@ namespace Xamarin.Forms
         }
     }
 
-    public class ColumnDefinitionCollection : List<string>
-    {
-        public static ColumnDefinitionCollection Parse(string value)
-        {
-            var columns = new ColumnDefinitionCollection();
-            columns.AddRange(value.Split(',').Select(s => s.Trim()));
-            return columns;
-        }
-    }
-
     public class Grid : Layout<View>
     {
         public RowDefinitionCollection RowDefinitions { get; set; } = new RowDefinitionCollection();
-        public ColumnDefinitionCollection ColumnDefinitions { get; set; } = new ColumnDefinitionCollection();
-        public double RowSpacing { get; set; }
-        public double ColumnSpacing { get; set; }
     }
 
     [ContentProperty("Content")]
@@ -167,9 +154,6 @@ namespace Xamarin.Forms
     {
         public string Text { get; set; }
         public FontAttributes FontAttributes { get; set; }
-        public string FontFamily { get; set; }
-        public double FontSize { get; set; }
-        public Color TextColor { get; set; }
     }
 
     [ContentProperty("Spans")]
@@ -192,13 +176,10 @@ namespace Xamarin.Forms
 
         public FormattedString FormattedText { get; set; }
         public string FontFamily { get; set; }
-        public double FontSize { get; set; }
         public FontAttributes FontAttributes { get; set; }
         public Color TextColor { get; set; }
         public LineBreakMode LineBreakMode { get; set; }
         public double LineHeight { get; set; }
-        public TextAlignment HorizontalTextAlignment { get; set; }
-        public TextAlignment VerticalTextAlignment { get; set; }
     }
 
     public class Button : View
@@ -206,14 +187,6 @@ namespace Xamarin.Forms
         public string Text { get; set; }
         public ICommand Command { get; set; }
         public object CommandParameter { get; set; }
-        public string FontFamily { get; set; }
-        public double FontSize { get; set; }
-        public FontAttributes FontAttributes { get; set; }
-        public Color TextColor { get; set; }
-        public Color BorderColor { get; set; }
-        public double BorderWidth { get; set; }
-        public int CornerRadius { get; set; }
-        public Thickness Padding { get; set; }
 
         public event EventHandler Clicked;
 
@@ -265,9 +238,6 @@ namespace Xamarin.Forms
     {
         bool isToggled;
 
-        public Color OnColor { get; set; }
-        public Color ThumbColor { get; set; }
-
         public event EventHandler<ToggledEventArgs> Toggled;
 
         public bool IsToggled
@@ -292,8 +262,6 @@ namespace Xamarin.Forms
         public object Value { get; set; }
         public string GroupName { get; set; }
         public ControlTemplate ControlTemplate { get; set; }
-        public Color TextColor { get; set; }
-        public double FontSize { get; set; }
 
         public event EventHandler<CheckedChangedEventArgs> CheckedChanged;
 
@@ -451,9 +419,6 @@ namespace Xamarin.Forms
         public Color RefreshControlColor { get; set; }
         public ListViewSelectionMode SelectionMode { get; set; }
         public ListViewCachingStrategy CachingStrategy { get; set; }
-        public SeparatorVisibility SeparatorVisibility { get; set; }
-        public bool HasUnevenRows { get; set; }
-        public int RowHeight { get; set; }
 
         public object Header
         {

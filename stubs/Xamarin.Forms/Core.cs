@@ -21,9 +21,6 @@ namespace Xamarin.Forms
 
         public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null) =>
             new BindableProperty { PropertyName = propertyName, ReturnType = returnType, DeclaringType = declaringType, DefaultValue = defaultValue };
-
-        public static BindableProperty CreateAttached(string propertyName, Type returnType, Type declaringType, object defaultValue = null) =>
-            Create(propertyName, returnType, declaringType, defaultValue);
     }
 
     public class BindableObject : INotifyPropertyChanged
@@ -135,7 +132,6 @@ namespace Xamarin.Forms
         internal readonly List<Element> LogicalChildren = new List<Element>();
 
         public string StyleId { get; set; }
-        public string AutomationId { get; set; }
 
         public Element Parent
         {
@@ -331,27 +327,23 @@ namespace Xamarin.Forms
     public enum StackOrientation { Vertical, Horizontal }
     public enum Aspect { AspectFit, AspectFill, Fill }
     public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
-    public enum TextAlignment { Start, Center, End }
     public enum ListViewSelectionMode { None, Single }
     public enum ListViewCachingStrategy { RetainElement, RecycleElement, RecycleElementAndDataTemplate }
-    public enum SeparatorVisibility { Default, None }
     public enum BindingMode { Default, TwoWay, OneWay, OneWayToSource, OneTime }
     public enum GestureStatus { Started, Running, Completed, Canceled }
     public enum PresentationMode { NotAnimated = 1, Animated = 2, Modal = 4, ModalAnimated = 6, ModalNotAnimated = 5 }
 
     public class Command : ICommand
     {
-        readonly Action<object> execute;
+        readonly Action execute;
 
-        public Command(Action execute) => this.execute = _ => execute();
-
-        public Command(Action<object> execute) => this.execute = execute;
+        public Command(Action execute) => this.execute = execute;
 
         public event EventHandler CanExecuteChanged;
 
         public bool CanExecute(object parameter) => true;
 
-        public void Execute(object parameter) => execute(parameter);
+        public void Execute(object parameter) => execute();
     }
 
     public class ResourceDictionary : Dictionary<string, object>
@@ -451,25 +443,15 @@ namespace Xamarin.Forms
         public static void BeginInvokeOnMainThread(Action action) => action();
     }
 
-    public class AppThemeChangedEventArgs : EventArgs
-    {
-        public AppThemeChangedEventArgs(OSAppTheme appTheme) => RequestedTheme = appTheme;
-
-        public OSAppTheme RequestedTheme { get; }
-    }
-
     public class Application : Element
     {
         Page mainPage;
-        OSAppTheme userAppTheme;
 
         public Application() => Current = this;
 
         public static Application Current { get; set; }
 
         public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
-
-        public event EventHandler<AppThemeChangedEventArgs> RequestedThemeChanged;
 
         public Page MainPage
         {
@@ -481,15 +463,7 @@ namespace Xamarin.Forms
             }
         }
 
-        public OSAppTheme UserAppTheme
-        {
-            get => userAppTheme;
-            set
-            {
-                userAppTheme = value;
-                RequestedThemeChanged?.Invoke(this, new AppThemeChangedEventArgs(RequestedTheme));
-            }
-        }
+        public OSAppTheme UserAppTheme { get; set; }
 
         // The console's own theme is light.
         public OSAppTheme RequestedTheme => UserAppTheme == OSAppTheme.Unspecified ? OSAppTheme.Light : UserAppTheme;

@@ -12,7 +12,6 @@ namespace Xamarin.Forms
 
         public string Title { get; set; }
         public Thickness Padding { get; set; }
-        public ImageSource IconImageSource { get; set; }
 
         public bool IsBusy
         {
@@ -69,7 +68,6 @@ namespace Xamarin.Forms
         public string Title { get; set; }
         public string Route { get; set; }
         public DataTemplate ContentTemplate { get; set; }
-        public ImageSource Icon { get; set; }
         public Page Page { get; private set; }
 
         internal Page GetOrCreatePage()
