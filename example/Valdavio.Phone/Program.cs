@@ -7,7 +7,7 @@ using Xamarin.Forms;
 
 namespace Valdavio.Phone
 {
-    public class Environment : IEnvironment
+    public class PhoneEnvironment : IEnvironment
     {
         public void SetStatusBarColor(System.Drawing.Color color, bool darkStatusBarTint) =>
             Console.WriteLine($"[status bar] #{color.ToArgb():X8}, dark tint {darkStatusBarTint}");
@@ -19,7 +19,7 @@ namespace Valdavio.Phone
         {
             if (args.Length > 0)
                 ValdavioService.BaseUrl = args[0];
-            DependencyService.Register<IEnvironment, Environment>();
+            DependencyService.Register<IEnvironment, PhoneEnvironment>();
             Forms.Init();
             ConsolePlatform.Run(new App(), Console.In);
         }

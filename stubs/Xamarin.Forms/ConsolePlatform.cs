@@ -75,12 +75,12 @@ namespace Xamarin.Forms
 
         readonly Application application;
 
+        Shell Shell => (Shell)application.MainPage;
+
         public ConsolePlatform(Application application)
         {
             this.application = application;
-            if (!(SynchronizationContext.Current is MainThreadContext))
-                Forms.Init();
-            Do(Shell.Current.Start);
+            Do(Shell.Start);
         }
 
         // Shows the app, then reads one command a line and prints the page after each, until the input ends.
@@ -117,7 +117,7 @@ namespace Xamarin.Forms
             var space = command.IndexOf(' ');
             var verb = space < 0 ? command.Trim() : command.Substring(0, space);
             var argument = space < 0 ? "" : command.Substring(space + 1).Trim();
-            var shell = Shell.Current;
+            var shell = Shell;
             switch (verb)
             {
                 case "tab":
@@ -154,7 +154,7 @@ namespace Xamarin.Forms
 
         public string Screen()
         {
-            var shell = Shell.Current;
+            var shell = Shell;
             var lines = new List<string> { "=== " + shell.CurrentTitle + " ===" };
             lines.AddRange(Render(shell.CurrentPage).Select(l => l.Text));
             return string.Join(Environment.NewLine, lines);
@@ -162,7 +162,7 @@ namespace Xamarin.Forms
 
         void Tap(string text)
         {
-            foreach (var line in Render(Shell.Current.CurrentPage).Where(l => l.Text.Contains(text)))
+            foreach (var line in Render(Shell.CurrentPage).Where(l => l.Text.Contains(text)))
             {
                 foreach (var element in line.Elements.OrderByDescending(e => Own(e).Contains(text)))
                 {
@@ -192,7 +192,7 @@ namespace Xamarin.Forms
 
         void Toggle(string text)
         {
-            foreach (var line in Render(Shell.Current.CurrentPage).Where(l => l.Text.Contains(text)))
+            foreach (var line in Render(Shell.CurrentPage).Where(l => l.Text.Contains(text)))
             {
                 foreach (var element in line.Elements.OrderByDescending(e => Own(e).Contains(text)))
                 {
@@ -215,7 +215,7 @@ namespace Xamarin.Forms
 
         void Refresh()
         {
-            var view = Descendants(Shell.Current.CurrentPage).FirstOrDefault(e => e is ListView l && l.RefreshCommand != null || e is RefreshView r && r.Command != null);
+            var view = Descendants(Shell.CurrentPage).FirstOrDefault(e => e is ListView l && l.RefreshCommand != null || e is RefreshView r && r.Command != null);
             if (view is ListView list)
                 list.RefreshCommand.Execute(null);
             else if (view is RefreshView refresh)
@@ -226,7 +226,7 @@ namespace Xamarin.Forms
 
         void Pinch(double scale)
         {
-            var view = Descendants(Shell.Current.CurrentPage).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<PinchGestureRecognizer>().Any());
+            var view = Descendants(Shell.CurrentPage).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<PinchGestureRecognizer>().Any());
             if (view == null)
                 Console.WriteLine("[platform] nothing to pinch");
             else
