@@ -12,8 +12,8 @@ namespace Xamarin.Forms
     {
         bool isVisible = true;
 
-        public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
-        public static readonly BindableProperty OpacityProperty = BindableProperty.Create(nameof(Opacity), typeof(double), typeof(VisualElement), 1d);
+        public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement));
+        public static readonly BindableProperty OpacityProperty = BindableProperty.Create(nameof(Opacity), typeof(double), typeof(VisualElement));
 
         public bool IsVisible
         {
@@ -65,7 +65,6 @@ namespace Xamarin.Forms
     public class StackLayout : Layout<View>
     {
         public StackOrientation Orientation { get; set; }
-        public double Spacing { get; set; } = 6;
     }
 
     public class RowDefinitionCollection : List<string>
@@ -117,7 +116,7 @@ namespace Xamarin.Forms
 
     public class Frame : ContentView
     {
-        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(Frame), Color.Default);
+        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(Frame));
 
         public Color BorderColor { get; set; } = Color.Default;
         public float CornerRadius { get; set; } = -1;

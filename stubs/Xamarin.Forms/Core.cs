@@ -17,10 +17,9 @@ namespace Xamarin.Forms
         public string PropertyName { get; private set; }
         public Type ReturnType { get; private set; }
         public Type DeclaringType { get; private set; }
-        public object DefaultValue { get; private set; }
 
-        public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null) =>
-            new BindableProperty { PropertyName = propertyName, ReturnType = returnType, DeclaringType = declaringType, DefaultValue = defaultValue };
+        public static BindableProperty Create(string propertyName, Type returnType, Type declaringType) =>
+            new BindableProperty { PropertyName = propertyName, ReturnType = returnType, DeclaringType = declaringType };
     }
 
     public class BindableObject : INotifyPropertyChanged
@@ -31,7 +30,6 @@ namespace Xamarin.Forms
         readonly List<BindingExpression> bindings = new List<BindingExpression>();
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public event EventHandler BindingContextChanged;
 
         public object BindingContext
         {
@@ -55,7 +53,6 @@ namespace Xamarin.Forms
         {
             ApplyBindings();
             OnBindingContextChanged();
-            BindingContextChanged?.Invoke(this, EventArgs.Empty);
         }
 
         protected virtual void OnBindingContextChanged()
@@ -77,14 +74,6 @@ namespace Xamarin.Forms
                 return;
             field = value;
             OnPropertyChanged(propertyName);
-        }
-
-        public object GetValue(BindableProperty property)
-        {
-            var clr = GetType().GetProperty(property.PropertyName);
-            if (clr != null && property.DeclaringType.IsInstanceOfType(this))
-                return clr.GetValue(this);
-            return attached.TryGetValue(property.DeclaringType.Name + "." + property.PropertyName, out var value) ? value : property.DefaultValue;
         }
 
         public void SetValue(BindableProperty property, object value)
@@ -144,12 +133,7 @@ namespace Xamarin.Forms
                 parent = value;
                 parent?.LogicalChildren.Add(this);
                 SetInheritedBindingContext(parent?.BindingContext);
-                OnParentSet();
             }
-        }
-
-        protected virtual void OnParentSet()
-        {
         }
 
         protected override void OnBindingContextChanged()
@@ -507,7 +491,5 @@ namespace Xamarin.Forms.Internals
         void INameScope.RegisterName(string name, object scopedElement) => names[name] = scopedElement;
 
         public static void SetNameScope(BindableObject bindable, INameScope value) => bindable.SetAttached("NameScope", value);
-
-        public static INameScope GetNameScope(BindableObject bindable) => (INameScope)bindable.GetAttached("NameScope");
     }
 }
