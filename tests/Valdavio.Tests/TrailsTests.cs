@@ -1,5 +1,7 @@
 using System.IO;
+using Valdavio.Helpers;
 using Valdavio.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Valdavio.Tests
@@ -22,6 +24,16 @@ namespace Valdavio.Tests
             Assert.Contains("[browser] https://www.avenzamaps.com/maps/how-it-works.html", output);
             Assert.Contains("=== Interactive Map ===\n[web https://skiclub.example/uploads/ski-trails-2021.html]", output);
             Assert.Contains("=== Trails > Maps ===", Phone.Last(output));
+        }
+
+        [Fact]
+        public void A_map_opens_from_bounds_with_the_left_margins_in_x_and_the_top_margins_in_y()
+        {
+            var button = new Button { X = 1, Y = 2, Width = 30, Height = 10, Margin = new Thickness(10, 20, 0, 0) };
+            var layout = new StackLayout { Margin = new Thickness(3, 5, 0, 0) };
+            layout.Children.Add(button);
+
+            Assert.Equal(new System.Drawing.Rectangle(14, 27, 30, 10), button.GetAbsoluteBounds().ToSystemRectangle());
         }
 
         [Fact]

@@ -7,14 +7,14 @@ namespace Valdavio.Helpers
         public static Xamarin.Forms.Rectangle GetAbsoluteBounds(this View element)
         {
             Element ret = element;
-            var b = (new Rectangle(element.X + element.Margin.Top, element.Y + element.Margin.Left, element.Width, element.Height));
+            var b = (new Rectangle(element.X + element.Margin.Left, element.Y + element.Margin.Top, element.Width, element.Height));
             while (ret.Parent != null)
             {
                 ret = ret.Parent;
                 if (ret is View)
                 {
                     var p = (View)ret;
-                    var pBounds = new Rectangle(p.X + p.Margin.Top, p.Y + p.Margin.Left, p.Width, p.Height);
+                    var pBounds = new Rectangle(p.X + p.Margin.Left, p.Y + p.Margin.Top, p.Width, p.Height);
                     b.X = b.X + pBounds.X;
                     b.Y = b.Y + pBounds.Y;
                 }
