@@ -7,13 +7,12 @@ namespace Valdavio.Helpers
         public static Xamarin.Forms.Rectangle GetAbsoluteBounds(this View element)
         {
             Element ret = element;
-            var b = (new Rectangle(element.X + element.Margin.Left, element.Y + element.Margin.Top, element.Width, element.Height));
+            var b = new Rectangle(element.X + element.Margin.Left, element.Y + element.Margin.Top, element.Width, element.Height);
             while (ret.Parent != null)
             {
                 ret = ret.Parent;
-                if (ret is View)
+                if (ret is View p)
                 {
-                    var p = (View)ret;
                     var pBounds = new Rectangle(p.X + p.Margin.Left, p.Y + p.Margin.Top, p.Width, p.Height);
                     b.X = b.X + pBounds.X;
                     b.Y = b.Y + pBounds.Y;
