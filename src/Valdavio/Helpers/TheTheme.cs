@@ -1,4 +1,5 @@
 using Valdavio.Views;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace Valdavio.Helpers
@@ -7,15 +8,15 @@ namespace Valdavio.Helpers
     {
         public static void SetTheme()
         {
-            switch (Settings.Theme)
+            switch ((AppTheme)Settings.Theme)
             {
-                case 0:
+                case AppTheme.Unspecified:
                     Application.Current.UserAppTheme = OSAppTheme.Unspecified;
                     break;
-                case 1:
+                case AppTheme.Light:
                     Application.Current.UserAppTheme = OSAppTheme.Light;
                     break;
-                case 2:
+                case AppTheme.Dark:
                     Application.Current.UserAppTheme = OSAppTheme.Dark;
                     break;
                 default:
