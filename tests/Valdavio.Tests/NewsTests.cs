@@ -22,6 +22,7 @@ namespace Valdavio.Tests
                     Post("#announcement Trails closed Saturday, see https://www.skiclub.example/closures"),
                     Post("#grooming Meadow Loop groomed"),
                     Post("Season opener photos at https://results.example/2026", "https://skiclub.example/opener.jpg"),
+                    Post("Wax clinic sign-up at www.waxclinic.example/signup"),
                 }
             });
             phone.Write("events.json", new { data = new[] { Event("Moonlight Tour", 9), Event("Holiday Clinic", 2) } });
@@ -33,7 +34,7 @@ namespace Valdavio.Tests
         {
             using var phone = WithNews();
 
-            var output = phone.Run("tab News", "tap Open skiclub.example", "toggle Announcements Only");
+            var output = phone.Run("tab News", "tap Open skiclub.example", "tap Open waxclinic.example", "toggle Announcements Only");
 
             var all = output.Substring(output.IndexOf("=== News > News ==="));
             Assert.Contains("\uf0a1 Announcement\n", all);
@@ -43,6 +44,7 @@ namespace Valdavio.Tests
             Assert.Contains("[Open results.example]", all);
             Assert.Contains("[image https://skiclub.example/opener.jpg]", all);
             Assert.Contains("[browser] https://www.skiclub.example/closures", output);
+            Assert.Contains("[browser] http://www.waxclinic.example/signup", output);
             var only = Phone.Last(output);
             Assert.Contains("[x] Announcements Only", only);
             Assert.Contains("Trails closed Saturday", only);

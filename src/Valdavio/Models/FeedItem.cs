@@ -115,7 +115,10 @@ namespace Valdavio.Models
                 {
                     try
                     {
-                        var uri = new Uri(match.ToString());
+                        var link = match.ToString();
+                        if (link.StartsWith("www.", StringComparison.OrdinalIgnoreCase))
+                            link = "http://" + link;
+                        var uri = new Uri(link);
                         var allParts = uri.Host.Split('.').ToList();
                         var parent = string.Empty;
                         if (allParts.Count > 2)
@@ -126,7 +129,7 @@ namespace Valdavio.Models
                         {
                             parent = uri.Host;
                         }
-                        links.Add(new ALink { Uri = match.ToString(), Parent = parent });
+                        links.Add(new ALink { Uri = link, Parent = parent });
                     }
                     catch (Exception)
                     {
